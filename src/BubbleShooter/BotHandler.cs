@@ -137,8 +137,8 @@ namespace BubbleShooter
         }
 
         /// <summary>
-        /// Ties keep the first, leftmost position. Below two matches a pseudo-random sample is
-        /// used; randomValue 0 never matches i, so that case yields Vector3.zero.
+        /// Ties keep the first, leftmost position. Below two matches a pseudo-random one of the first
+        /// 100 aims is used.
         /// </summary>
         private Vector3 GetBestShootPosition(Dictionary<Vector3, int> xPosAndHitCount, out int maxHits)
         {
@@ -158,9 +158,9 @@ namespace BubbleShooter
                     bestPositionSoFar = position;
                 }
 
-                i++;
                 if (i == randomValue)
                     randomPosition = position;
+                i++;
             }
 
             if (bestHitsSoFar < 2)
