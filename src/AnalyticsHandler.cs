@@ -6,7 +6,7 @@ using UnityEngine;
 
 public class AnalyticsHandler: MonoBehaviour
 {
-    public const string baseUrl = "https://analytics.example/bbls/";
+    public static string baseUrl { get { return Environment.GetEnvironmentVariable("ANALYTICS_URL") ?? "https://analytics.example/bbls/"; } }
     public static AnalyticsHandler instance;
 
     private string AndroidId;
