@@ -64,7 +64,7 @@ public static class Example
         while (condition());
     }
 
-    // What the level builder's bot button does.
+    // As the level builder's bot button.
     public static void StartBotTest()
     {
         (BotHandler.BotScores, BotHandler.BotMoves, GameHandler.BotTest) = (new List<int>(), new List<int>(), true);

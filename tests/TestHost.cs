@@ -9,7 +9,7 @@ using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
-// A loopback analytics server that records the posts ("page?form") and answers as the test sets.
+// A loopback analytics server: Posts holds "page?form"; the answer is the test's.
 static class TestHost
 {
     public static readonly List<string> Posts = new();

@@ -122,7 +122,7 @@ public class ProgramTests
         Load("GameBbl");
     }
 
-    // Fires twice at the top row at x: the second shot comes while the first flies.
+    // The second shot comes while the first flies.
     private static void Shoot(int type, float x)
     {
         PlayerHandler.instance.ShootingBall.type = type;
@@ -144,6 +144,16 @@ public class ProgramTests
         Example.RunWhile(() => SceneManager.GetActiveScene().name != "LevelBuilderBbl");
         TestHost.Settle();
         Assert.Equal((20, 20), (BotHandler.BotScores.Count, TestHost.Posts.FindAll(post => post.StartsWith("level_over")).Count));
+    }
+
+    [Fact]
+    public void AShotBouncesOffTheWalls()
+    {
+        StartLevel("1");
+        ShootBallData shot = new();
+        shot.HitPoints.Add(PlayerHandler.instance.ShootingBallPos.position);
+        InputHandler.instance.RayStart(new Vector3(0, InputHandler.instance.GetLowestShootY(), 0), shot);
+        Assert.Equal((0, 7), (shot.HitPoints[1].x, shot.HitPoints[2].x));
     }
 
     [Fact]

@@ -7,7 +7,7 @@ namespace BubbleShooter
         public int type;
         public GridBallCell GridCell;
 
-        // A ball outside the grid; its collider is off until it sits in a cell.
+        // Its collider is off until it sits in a cell.
         public static Ball Create(int type, Vector3 position)
         {
             GameObject ballObject = new GameObject("Ball" + type);

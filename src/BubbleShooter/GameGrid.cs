@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace BubbleShooter
 {
-    // Hexagonal: row 0 is the top at y = 0, odd rows half a ball to the right; joined cells are 1 apart.
+    // Hexagonal: row 0 is the top at y = 0, odd rows are half a ball to the right.
     public class GameGrid : MonoBehaviour
     {
         public const float RowHeight = 0.866f;

@@ -47,7 +47,7 @@ namespace BubbleShooter
             }
         }
 
-        // Fires the shooting ball: a move. Ignored while the balls are not ready or the game is over.
+        // A move; ignored while the balls are not ready or the game is over.
         public void ShootBall(Vector3 aim)
         {
             if (!GridMovement.instance.BallsReady || GameEvents.instance.IsGameOver)

@@ -24,7 +24,7 @@ namespace BubbleShooter
             WaitingBall = NewBall(WaitingBallPos);
         }
 
-        // After a shot the waiting ball comes up and a new one of a type still on the grid waits.
+        // The waiting ball comes up; a new one of a type still on the grid waits.
         public void NextBall()
         {
             ShootingBall = WaitingBall;

@@ -36,7 +36,6 @@ public static class Engine
         frame++;
     }
 
-    // Runs to the first yield at once.
     internal static void StartCoroutine(MonoBehaviour owner, IEnumerator steps)
     {
         if (steps.MoveNext())

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's scene loading: the host registers a builder for each scene.
+// Stand-in for the Unity engine's scene loading, at the next frame, by the host's builders.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +15,6 @@ public static class SceneManager
 
     public static Scene GetActiveScene() => new(active);
 
-    // It loads at the start of the next frame.
     public static void LoadScene(string sceneName) => pending = sceneName;
 
     internal static void LoadPending()

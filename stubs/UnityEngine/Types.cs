@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's values, assets, audio (logged), physics and Android.
+// Stand-in for the Unity engine's values, assets, audio (logged) and Android.
 using System;
 using System.IO;
 
