@@ -36,7 +36,7 @@ public class AnalyticsHandler: MonoBehaviour
 
         // Runs only when the request finishes without error; a failed call leaves "ddinst" unset,
         // so the next start reports INSTL "1" again.
-        Action<string> LevelOver = (data) =>
+        Action<string> StartUpReply = (data) =>
         {
             PlayerPrefs.SetInt("ddinst", 1);
             AnalyzeStartupData(data);
@@ -57,7 +57,7 @@ public class AnalyticsHandler: MonoBehaviour
 
         WWW www = new WWW(link, SendData);
 
-        StartCoroutine(ServerCall(www, LevelOver));
+        StartCoroutine(ServerCall(www, StartUpReply));
     }
 
     /// <summary>
@@ -77,18 +77,15 @@ public class AnalyticsHandler: MonoBehaviour
                     // in seconds, the current time in seconds, and a user count.
                     string[] versionData = mainValues[1].Split('-');
                     int serverVersion = int.Parse(versionData[0]);
-                    int versionDifferenceInSeconds = int.Parse(versionData[1]);
+                    int versionStartInSeconds = int.Parse(versionData[1]);
                     int nowInSeconds = int.Parse(versionData[2]);
                     int usersUntilServerUsers = int.Parse(versionData[3]);
                     if (ProjectSelector.instance.VersionCode < serverVersion)
                     {
                         if (usersUntilServerUsers > 0)
                         {
-                            // Despite the name this is a difference in seconds; e.g. now 100000
-                            // minus start 50000 gives 50000, above the 43200 limit, so the flag is
-                            // set.
-                            int timeForUpdateInHours = nowInSeconds - versionDifferenceInSeconds;
-                            if (timeForUpdateInHours > 12 * 60 * 60) // 12 Hours after server version satrtet
+                            int secondsSinceVersionStart = nowInSeconds - versionStartInSeconds;
+                            if (secondsSinceVersionStart > 12 * 60 * 60) // 12 Hours after server version satrtet
                             {
                                 NewVersionAvailable = true;
                             }
