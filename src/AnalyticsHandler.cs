@@ -111,7 +111,7 @@ public class AnalyticsHandler: MonoBehaviour
                     JSONArray RvalueJsonArray = JSONNode.Parse(mainValues[1]).AsArray;
                     // The rating switch uses ID GameAcount + 11, while ID 2 always drives the
                     // install reward switch.
-                    int SelfIdForRating = (int)ProjectSelector.instance.GameAcount + 11;
+                    int SelfIdForRating = ProjectSelector.instance.GameAcount + 11;
                     for (int u = 0; u < RvalueJsonArray.Count; u++)
                     {
                         if (int.Parse(RvalueJsonArray[u]["ID"]) == SelfIdForRating)
@@ -155,25 +155,19 @@ public class AnalyticsHandler: MonoBehaviour
 
     public void ClickedCP(string id)
     {
-        string CPId = id;
         string AId = GetAndroidId();
-        
-        Action<string> ClickedCP = (data) =>
-        {
-
-        };
 
         string subLink = "on_click_ad.php";
         string link = baseUrl + subLink;
 
         WWWForm SendData = new WWWForm();
         SendData.AddField("GID", (int)ProjectSelector.instance.CurrentGameType);
-        SendData.AddField("PID", CPId);
+        SendData.AddField("PID", id);
         SendData.AddField("AID", AId);
 
         WWW www = new WWW(link, SendData);
 
-        StartCoroutine(ServerCall(www, ClickedCP));
+        StartCoroutine(ServerCall(www));
     }
     
 

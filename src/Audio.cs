@@ -44,7 +44,7 @@ public class Audio : MonoBehaviour
     void Start()
     {
         // A missing "mute" key reads as 0, so sound starts on.
-        Mute = (PlayerPrefs.GetInt("mute") == 1) ? true : false;
+        Mute = PlayerPrefs.GetInt("mute") == 1;
 
         if (GameMusic != null)
         {
